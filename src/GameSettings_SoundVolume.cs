@@ -1,0 +1,17 @@
+/*
+ * Shows the saved sound volume on the slider when enabled, and saves each slider change back to
+ * PlayerData.
+ */
+using UnityEngine;
+
+public class GameSettings_SoundVolume : MonoBehaviour {
+	public UISlider slider;
+	
+	void OnEnable() {
+		slider.sliderValue = PlayerData.settingsSoundVolume;
+	}
+	
+	void OnSliderChange(float val) {
+		PlayerData.settingsSoundVolume = val;
+	}
+}

@@ -1,0 +1,40 @@
+/*
+ * Runs Init, and through it initFreeBtn, each time the game state changes to IAP. The listener is
+ * attached in Awake and removed in OnDestroy.
+ */
+using UnityEngine;
+
+public class IAPViewController : MonoBehaviour {
+	
+	public IAPViewController () {}
+	
+	public void Init () {
+		initFreeBtn();
+	}
+	
+	void initFreeBtn () {
+		
+	}
+	
+	void Awake () {
+		addListeners();
+	}
+	
+	void OnDestroy () {
+		removeListeners();
+	}
+		
+	void addListeners () {
+		GameController.OnGameStateChanged += onGameStateChanged;
+	}
+	
+	void removeListeners () {
+		GameController.OnGameStateChanged -= onGameStateChanged;
+	}
+	
+	void onGameStateChanged (GameController.gameState oldState, GameController.gameState newState) {
+		if (newState == GameController.gameState.IAP) {
+			Init();
+		}
+	}
+}

@@ -1,0 +1,21 @@
+/*
+ * Passes an on-screen direction button to the input controller on press-down only. NGUI's release
+ * call, with false, is ignored, so one press gives one move.
+ */
+using UnityEngine;
+
+public class InputBtn : MonoBehaviour {
+	public InputController inputController;
+	public InputBtnType inputBtnType;
+	
+	void OnPress (bool b) {
+        Debug.Log("InputBtn OnPress " + b.ToString());
+		pressed(b);
+	}
+
+	void pressed (bool b) {
+		if (!b)
+			return;
+		inputController.pressedBtn(inputBtnType);
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * On Awake, writes the current app config's version, prefixed with "v", into a label.
+ */
+using UnityEngine;
+
+public class VersionNum : MonoBehaviour
+{
+    public UILabel uiLabel_VersionNum;
+	
+	void Awake ()
+    {
+        uiLabel_VersionNum.text = "v" + AppConfigController.GetCurrentAppConfig().version;
+	}
+}
