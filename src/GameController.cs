@@ -1764,7 +1764,7 @@ public class GameController : MonoBehaviour
 			{
 				// The penalty is a fraction of the full per-game stamina, floored at zero: with
 				// 100 per game, a 0.2 penalty and 50 left, stamina becomes 30.
-				_CurrentStamina = Mathf.Clamp(_CurrentStamina - GlobalSettings.GetInstance().StaminaPerGame * GlobalSettings.GetInstance().staminaPenaltyOnStumble, 0, _CurrentStamina);
+				_CurrentStamina = Mathf.Clamp(_CurrentStamina - GlobalSettings.GetInstance().staminaPerGame * GlobalSettings.GetInstance().staminaPenaltyOnStumble, 0, _CurrentStamina);
 			}
 		}
 	}
@@ -3944,5 +3944,6 @@ public class GameController : MonoBehaviour
 		notEnoughCoins	= 16,
 		askForContinue	= 17,
 		notEnoughGems	= 18,
+		none			= -1,
 	}
 }

@@ -15,6 +15,7 @@ public class PuppyRestoreController : MonoBehaviour
 
     void Awake()
     {
+        instance = this;
     }
 
     void OnDestroy()

@@ -122,7 +122,7 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	{
 		if (GameController.GetInstance ()) {
 			if ((!WasThereConnection && IsThereConnection) || d_test) {
-				if (GameController.GetInstance ().currentGameState == GameState.MENU) {
+				if (GameController.GetInstance ().currentGameState == GameController.gameState.startMenu) {
 				}
 			}
 			// Copied every frame, but only while a GameController exists.

@@ -85,7 +85,7 @@ public class StoreCharacter : MonoBehaviour {
 			base.gameObject.SetActive (false);
 		} else {
 			base.gameObject.SetActive (true);
-			if (GameCharSceneSetting.GetGameCharSceneSetting().getBuyCharCurrencyType(pc) == CurrencyType.Coins) {
+			if (GameCharSceneSetting.GetGameCharSceneSetting().getBuyCharCurrencyType(pc) == CurrencyType.Coin) {
 				this.costLabel.enabled = true;
 				if (this.uis_coinIcon != null) {
 					this.uis_coinIcon.enabled = true;
