@@ -1,0 +1,19 @@
+/*
+ * Holds the scene's app config. The instance registers itself in Awake, so GetCurrentAppConfig
+ * answers from then on; scripts that read it in their own Awake need this object created first.
+ */
+using UnityEngine;
+
+public class AppConfigController : MonoBehaviour {
+	public AppConfig appConfig = new AppConfig();
+
+	private static AppConfigController _instance;
+
+	void Awake () {
+		_instance = this;
+	}
+
+	public static AppConfig GetCurrentAppConfig () {
+		return _instance.appConfig;
+	}
+}
