@@ -1,6 +1,7 @@
 /*
  * Holds the scene's app config. The instance registers itself in Awake, so GetCurrentAppConfig
  * answers from then on; scripts that read it in their own Awake need this object created first.
+ * Being the scene's first object, it also opens the saves and stamps the first login date.
  */
 using UnityEngine;
 
@@ -11,6 +12,9 @@ public class AppConfigController : MonoBehaviour {
 
 	void Awake () {
 		_instance = this;
+		PlayerData.InitSaves();
+		if (!PlayerData.HasFirstTimeLoginDate)
+			PlayerData.firstTimeLoginDate = TimeManager.GetCurrentDateTime().ToString();
 	}
 
 	public static AppConfig GetCurrentAppConfig () {

@@ -6,7 +6,6 @@ public enum UIViewType {
 	Title,
 	Pause,
 	Update,
-	PopUp,
 	AddEnergy,
 	IAP,
 	NotEnoughCoins,
