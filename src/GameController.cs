@@ -2741,6 +2741,8 @@ public class GameController : MonoBehaviour
 	
 	void removeListener()
 	{		
+		PurchaseController.OnMoneyReceived -= new System.Action<int, string>(onIAPMoneyReceived);
+		PurchaseController.OnGemReceived -= new System.Action<int, string>(onIAPGemReceived);
 		
 		RoadController.OnThemeChangeCompleted -= onThemeChangeCompleted;
 		
