@@ -202,6 +202,7 @@ public static class Commands
 		Console.WriteLine("views: " + (views.Count == 0 ? "none" : string.Join(" > ", views)));
 		int coins = PlayerData.currency;
 		Console.WriteLine("wallet: coins " + coins + ", gems " + PlayerData.gems);
+		Console.WriteLine("items: ahead1000 " + PlayerData.utilsAhead1000 + ", ahead2500 " + PlayerData.utilsAhead2500 + ", resurrect " + PlayerData.utilsResurrect);
 		Console.WriteLine("run: score " + game.currentScore + ", coins " + game.currentCoins + ", distance "
 			+ (game.playerController ? game.playerController.distanceTravelled : 0) + ", stamina " + (int)Math.Ceiling(game._CurrentStamina));
 		if (Prime31.EtceteraAndroid.OpenDialog != null) Console.WriteLine("dialog: " + Prime31.EtceteraAndroid.OpenDialog);

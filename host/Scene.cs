@@ -178,6 +178,9 @@ public static class Scene
 		setting.localization = loc;
 		setting.GameCharSceneInfoList = new List<GameCharSceneInfo> { AppEntry() };
 		Commands.Menu(setting.gameObject, "Add Default Values");
+		// The defaults price no resurrect: the store sells one for a gem.
+		GameCharSceneInfo entry = setting.GameCharSceneInfoList[0];
+		entry.utilMappings = new List<UtilMapping>(entry.utilMappings) { new UtilMapping(StoreUtil.UtilityType.Resurrect, CurrencyType.Gem, 1) }.ToArray();
 
 		Add<MunerisController>("MunerisController", loader).showPromo = true;
 		Add<PurchaseController>("PurchaseController", loader).purchaseAmount = new int[] { 30000, 90000, 420000, 1120000, 2400000 };
@@ -212,6 +215,15 @@ public static class Scene
 		info.gameSeries = GameSeries.Puppies;
 		info.gameControlType = GameControlType.Swipe;
 		info.ownedChar = Characters[0];
+		// The store's packages, as the purchase screen shows them while the store sends no others.
+		info.consumablePackageMappings = new ConsumablePackageMapping[] {
+			new ConsumablePackageMapping("coinpack1", CurrencyType.Coin, 30000, "USD 0.99"),
+			new ConsumablePackageMapping("coinpack2", CurrencyType.Coin, 90000, "USD 2.99"),
+			new ConsumablePackageMapping("coinpack3", CurrencyType.Coin, 420000, "USD 9.99"),
+			new ConsumablePackageMapping("coinpack4", CurrencyType.Coin, 1120000, "USD 19.99"),
+			new ConsumablePackageMapping("coinpack5", CurrencyType.Coin, 2400000, "USD 39.99"),
+			new ConsumablePackageMapping("gempack1", CurrencyType.Gem, 10, "USD 0.99"),
+		};
 		info.canGooglePlayServices = true;
 		info.canContinue = true;
 		info.maxContinueTimes = 2;
@@ -388,6 +400,7 @@ public static class Scene
 		UtilButton(store, "BuyAhead1000", StoreUtil.UtilityType.Ahead1000, CurrencyType.Coin);
 		UtilButton(store, "BuyAhead2500", StoreUtil.UtilityType.Ahead2500, CurrencyType.Coin);
 		UtilButton(store, "BuyAhead2500WithGems", StoreUtil.UtilityType.Ahead2500, CurrencyType.Gem);
+		UtilButton(store, "BuyResurrect", StoreUtil.UtilityType.Resurrect, CurrencyType.Gem);
 		Button(Gui.AddEnergy, store);
 		Button(Gui.IAP, store);
 		Button(Gui.CharacterStore, store);
@@ -400,8 +413,11 @@ public static class Scene
 		IAPBtn gemPack = Audio<IAPBtn>("GemPack", iap);
 		gemPack.iapType = IAPBtn.IAPType.Package;
 		gemPack.packageName = "gempack1";
+		gemPack.priceLabel = Label("GemPackPrice", gemPack.gameObject);
+		gemPack.quantityLabel = Label("GemPackQuantity", gemPack.gameObject);
 		Audio<IAPBtn>("FreeCoins", iap).iapType = IAPBtn.IAPType.Free;
 		Button(Gui.ToPreviousState, iap);
+		Button(Gui.IAPPop, iap);
 
 		GameObject options = Panel("OptionsPanel", ui, State.options);
 		Button(Gui.MainMenu, options);
