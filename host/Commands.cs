@@ -186,7 +186,7 @@ public static class Commands
 	}
 
 	// The game state, the view stack, the saved wallet, this run's figures, an open native dialog,
-	// the active labels by object name and the buttons that can be pressed now.
+	// the active labels and sliders by object name and the buttons that can be pressed now.
 	static void Show()
 	{
 		GameController game = GameController.GetInstance();
@@ -211,6 +211,8 @@ public static class Commands
 			if (!g.activeInHierarchy) continue;
 			UILabel label = g.GetComponent<UILabel>();
 			if (label != null && label.enabled && label.text != "") Console.WriteLine("  " + g.name + ": " + label.text.Replace("\n", " / "));
+			UISlider slider = g.GetComponent<UISlider>();
+			if (slider != null) Console.WriteLine("  " + g.name + ": slider " + slider.sliderValue.ToString(CultureInfo.InvariantCulture));
 			if (IsButton(g) && !buttons.Contains(g.name)) buttons.Add(g.name);
 		}
 		Console.WriteLine("buttons: " + string.Join(", ", buttons));

@@ -325,6 +325,7 @@ public static class Scene
 		Button(Gui.LikeFacebook, title).AddComponent<VersionObjectControl>().versions = new VersionObjectControl.VersionConfig[] {
 			new VersionObjectControl.VersionConfig { bundle = BundleId, isActive = true } };
 		Button(Gui.Poke, title);
+		Add<StoreIndependentButton>("StoreIndependentButton", title);
 		Audio<IAPBtn>("FreeCoins", title).iapType = IAPBtn.IAPType.FreeCoinsFromTitle;
 		Add<HardcodeAdButton>("HardcodeAd", title);
 		VersionNum version = Add<VersionNum>("Version", title);
@@ -408,6 +409,8 @@ public static class Scene
 		Button(Gui.Stats, options);
 		Button(Gui.Privacy, options);
 		Button(Gui.LikeFacebook, options);
+		Button(Gui.LeaderBoard, options);
+		Button(Gui.FBRanking, options);
 		game.restore_btn = Button(Gui.RestorePuppy, options);
 		GameSettings_SoundVolume volume = Add<GameSettings_SoundVolume>("SoundVolume", options);
 		volume.slider = volume.gameObject.AddComponent<UISlider>();
