@@ -4,8 +4,8 @@
  * runner moves along its cell at a fixed speed, takes the coins and power-ups it reaches, and lets
  * the cell's CellCollider judge it every frame: an edge touch is a stumble, any other hit kills it
  * unless a power-up, an equipped piece or the wings save it. Swipes jump, slide and lean it. Its
- * changes reach GameController through the static PlayerEvent. The animation calls play clips
- * from the clip lists, on the character shop's models as well.
+ * changes (actions, each whole metre run) reach GameController through the static PlayerEvent.
+ * The animation calls play clips from the clip lists, on the character shop's models as well.
  */
 using UnityEngine;
 
@@ -278,7 +278,14 @@ public class PlayerController : MonoBehaviour
 		cellProgressAdvancedThisFrame = false;
 		
 		roadDistance += step;
-		distanceTravelled = (int)roadDistance;
+		
+		// Each whole metre is a change GameController samples the run's distance at.
+		if ((int)roadDistance != distanceTravelled)
+		{
+			distanceTravelled = (int)roadDistance;
+			
+			raiseEvent(playerEventType.stateChange);
+		}
 		
 		cellProgress += step / currentCell.length;
 		
