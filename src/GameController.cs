@@ -2771,6 +2771,8 @@ public class GameController : MonoBehaviour
 		DialogController.OnDialogClicked -= onDialogClicked;
 
 		PuppyRestoreController.OnPuppiesRestored -= onPuppiesRestored;
+		
+		PlayerController.PlayerEvent -= new PlayerController.PlayerEventHandler(playerEvent);
 	}
 	
 	private void onPuppiesRestored()
