@@ -185,6 +185,11 @@ public static class Commands
 		return true;
 	}
 
+	static string Icon(string name, UISprite icon, TweenColor blink)
+	{
+		return !icon.gameObject.activeInHierarchy ? "" : ", " + name + (blink.enabled ? " (blinking)" : "");
+	}
+
 	// The game state, the view stack, the saved wallet, this run's figures, an open native dialog,
 	// the active labels by object name and the buttons that can be pressed now.
 	static void Show()
@@ -205,6 +210,10 @@ public static class Commands
 		Console.WriteLine("items: ahead1000 " + PlayerData.utilsAhead1000 + ", ahead2500 " + PlayerData.utilsAhead2500 + ", resurrect " + PlayerData.utilsResurrect);
 		Console.WriteLine("run: score " + game.currentScore + ", coins " + game.currentCoins + ", distance "
 			+ (game.playerController ? game.playerController.distanceTravelled : 0) + ", stamina " + (int)Math.Ceiling(game._CurrentStamina));
+		// The multiplier, the protective items' health, and the power-up icons shown (blinking when their tween runs) and the wings.
+		Console.WriteLine("extras: multiplier " + game.AchievedMissionsCount + ", helmet " + game.HealthHelm + ", shield " + game.HealthShield + ", boots " + game.HealthBoots
+			+ Icon("magnet", game.puMagnet, game.tc_Magnet) + Icon("invisible", game.puInvis, game.tc_Invis) + Icon("boost", game.puBoost, game.tc_Boost)
+			+ (game.playerController && game.playerController.wings.activeSelf ? ", wings" : ""));
 		if (Prime31.EtceteraAndroid.OpenDialog != null) Console.WriteLine("dialog: " + Prime31.EtceteraAndroid.OpenDialog);
 		Console.WriteLine("labels:");
 		var buttons = new List<string>();

@@ -466,12 +466,13 @@ public class PlayerController : MonoBehaviour
 	
 	/// <summary>
 	/// A boost power-up lasts by its level; a head start (GameController's ahead flags, cleared
-	/// here) lasts until 1000 or 2500 metres more have been run.
+	/// here) lasts until 1000 or 2500 metres more have been run; a boost power-up taken meanwhile
+	/// does not cut it short.
 	/// </summary>
 	public void startBoost()
 	{
 		isBoosting = true;
-		_boostTime = levelTime(boostTime, GameController.PowerupBoost);
+		_boostTime = Mathf.Max(_boostTime, levelTime(boostTime, GameController.PowerupBoost));
 		
 		if (gameController.ahead2500Active)
 		{
