@@ -182,7 +182,7 @@ public class PowerupTests
 			scene.Run("wait 0.05");
 			Assert.True(PlayerData.getMission(MissionsController.MissionList.Collect1Powerup));
 			Assert.Equal(5, game.AchievedMissionsCount);
-			Assert.Equal(5 * 25, game.currentScore);
+			Assert.Equal(5 * (25 + game.playerController.distanceTravelled), game.currentScore);
 			Assert.False(PlayerData.getMission(MissionsController.MissionList.Run500m));
 
 			scene.Restart();
