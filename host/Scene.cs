@@ -806,22 +806,32 @@ public static class Scene
 		shop.inviteBtn = Add<StoreInviteBtn>("Invite", ui);
 
 		shop.uis_lockCharacter = Add<UISlicedSprite>("LockCharacter", ui);
-		shop.go_lockAllSkills = Obj("LockAllSkills", ui);
-		shop.go_lockMagnet = Obj("LockMagnet", ui);
+		shop.go_lockAllSkills = Label("LockAllSkills", ui, "All skills max").gameObject;
+		shop.go_lockMagnet = Label("LockMagnet", ui, "Magnet").gameObject;
 		shop.go_lockHelm = Label("LockHelmLevel", Obj("LockHelm", ui)).transform.parent.gameObject;
 		shop.go_lockBoots = Label("LockBootsLevel", Obj("LockBoots", ui)).transform.parent.gameObject;
 		shop.go_lockShield = Label("LockShieldLevel", Obj("LockShield", ui)).transform.parent.gameObject;
 
-		// The upgrade button opens the panel; the panel's tweens stand on the panel itself.
-		CharacterStoreUpgradeBtn upgrade = Audio<CharacterStoreUpgradeBtn>("Upgrade", ui);
+		// The upgrade button opens the panel: of its two button tweens, the one the shop leaves
+		// enabled plays on a click, showing the panel or hiding it at the end. upGradeBtn is the
+		// mark shown only for an unlocked character; a locked one greys the button.
+		GameObject panel = Obj("UpgradePanel", ui, false);
+		Tween(panel);
+		GameObject upgradeObj = Obj("Upgrade", ui);
+		upgradeObj.AddComponent<AudioSource>();
+		UIButtonTween display = upgradeObj.AddComponent<UIButtonTween>();
+		display.tweenTarget = panel;
+		display.ifDisabledOnPlay = AnimationOrTween.EnableCondition.EnableThenPlay;
+		UIButtonTween hide = upgradeObj.AddComponent<UIButtonTween>();
+		hide.tweenTarget = panel;
+		hide.disableWhenFinished = AnimationOrTween.DisableCondition.DisableAfterForward;
+		CharacterStoreUpgradeBtn upgrade = upgradeObj.AddComponent<CharacterStoreUpgradeBtn>();
+		upgrade.uiBtnTween_DisplayUpgrade = display;
+		upgrade.uiBtnTween_HideUpgrade = hide;
 		shop.characterStoreUpgradeBtn = upgrade;
-		shop.upGradeBtn = upgrade.gameObject;
-		shop.uiLabel_upgrade = Label("UpgradeLabel", upgrade.gameObject, "Upgrade");
-		shop.uis_upgrade = Add<UISlicedSprite>("UpgradeIcon", upgrade.gameObject);
-		GameObject panel = Obj("UpgradePanel", ui);
-		upgrade.uiBtnTween_DisplayUpgrade = Tweened<TweenScale>(panel);
-		upgrade.uiBtnTween_HideUpgrade = panel.AddComponent<UIButtonTween>();
-		upgrade.uiBtnTween_HideUpgrade.tweenTarget = panel;
+		shop.upGradeBtn = Obj("UpgradeReady", upgradeObj);
+		shop.uiLabel_upgrade = Label("UpgradeLabel", upgradeObj, "Upgrade");
+		shop.uis_upgrade = Add<UISlicedSprite>("UpgradeIcon", upgradeObj);
 		var pieces = new[] { UpgradeBtnController.UtilityType.Helmet, UpgradeBtnController.UtilityType.Boots, UpgradeBtnController.UtilityType.Shield };
 		shop.upgradeBtnController = new UpgradeBtnController[pieces.Length];
 		for (int i = 0; i < pieces.Length; i++) {
@@ -831,7 +841,7 @@ public static class Scene
 			row.uiLabel_Price = Label(pieces[i] + "Price", row.gameObject);
 			row.uis_coinIcon = Add<UISprite>(pieces[i] + "CoinIcon", row.gameObject);
 			row.uis_gemIcon = Add<UISprite>(pieces[i] + "GemIcon", row.gameObject);
-			row.go_Equiped = Obj(pieces[i] + "Equipped", row.gameObject);
+			row.go_Equiped = Label(pieces[i] + "Equipped", row.gameObject, "Equipped").gameObject;
 			Message("Upgrade" + pieces[i], row.gameObject, row, "clickedUpgrade");
 			Message("Equip" + pieces[i], row.gameObject, row, "clickedEquip");
 			shop.upgradeBtnController[i] = row;

@@ -1,7 +1,15 @@
 // Stand-in for the UI kit's tweens (global namespace): UITweener with TweenColor,
-// TweenScale and TweenTransform, and UIButtonTween, which plays the tweens of a target object.
+// TweenScale and TweenTransform, and UIButtonTween, which plays the tweens of a target object
+// (and can show the target before playing and hide it after).
 using System;
 using UnityEngine;
+using AnimationOrTween;
+
+namespace AnimationOrTween
+{
+	public enum EnableCondition { DoNothing, EnableThenPlay }
+	public enum DisableCondition { DisableAfterReverse = -1, DoNotDisable = 0, DisableAfterForward = 1 }
+}
 
 public abstract class UITweener : MonoBehaviour
 {
@@ -108,10 +116,13 @@ public class UIButtonTween : MonoBehaviour
 	public bool includeChildren;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
+	public EnableCondition ifDisabledOnPlay = EnableCondition.DoNothing;
+	public DisableCondition disableWhenFinished = DisableCondition.DoNotDisable;
 
 	int mActive;
+	bool mForward;
 
-	void OnClick() { Play(true); }
+	void OnClick() { if (enabled) Play(true); }
 
 	UITweener[] Tweens()
 	{
@@ -123,9 +134,13 @@ public class UIButtonTween : MonoBehaviour
 	public void Play(bool forward)
 	{
 		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-		if (!go.activeInHierarchy) return;
+		if (!go.activeInHierarchy) {
+			if (ifDisabledOnPlay != EnableCondition.EnableThenPlay) return;
+			go.SetActive(true);
+		}
 		UITweener[] tweens = Tweens();
 		mActive = tweens.Length;
+		mForward = forward;
 		foreach (UITweener tw in tweens) {
 			tw.Play(forward);
 			tw.onFinished = OnTweenFinished;
@@ -135,6 +150,7 @@ public class UIButtonTween : MonoBehaviour
 	void OnTweenFinished(UITweener tw)
 	{
 		if (--mActive != 0) return;
+		if ((int)disableWhenFinished == (mForward ? 1 : -1)) (tweenTarget != null ? tweenTarget : gameObject).SetActive(false);
 		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished);
 	}
 
