@@ -123,6 +123,7 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		if (GameController.GetInstance ()) {
 			if ((!WasThereConnection && IsThereConnection) || d_test) {
 				if (GameController.GetInstance ().currentGameState == GameController.gameState.startMenu) {
+					checkReferral ();
 				}
 			}
 			// Copied every frame, but only while a GameController exists.
@@ -359,7 +360,12 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	void d_gen ()
 	{
 		string s = generateReferralCode ();
+		// The generated code is the player's own, which verifyReferralCode rejects, so the stored
+		// code is set aside while the checksum is checked.
+		string own = PlayerData.referralCode;
+		PlayerData.referralCode = string.Empty;
 		bool flag = verifyReferralCode (s);
+		PlayerData.referralCode = own;
 		UnityEngine.Debug.LogWarning (s + " " + flag);
 	}
 
