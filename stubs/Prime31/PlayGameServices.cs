@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Play Game Services plugin (global namespace, as the code uses it):
-// sign-in signs a local player in; scores, achievements and leaderboards are printed.
+// sign-in signs a local player in, answering on the next frame as the plugin's native side does;
+// scores, achievements and leaderboards are printed.
 using System;
 
 public enum GPGLeaderboardTimeScope
@@ -32,6 +33,19 @@ public static class PlayGameServices
 {
 	const string LocalPlayer = "Local Player";
 	static bool signedIn;
+	static SignInAnswer answer;
+
+	// The pending sign-in: answers in its first Update, then goes.
+	sealed class SignInAnswer : UnityEngine.MonoBehaviour
+	{
+		void Update()
+		{
+			signedIn = true;
+			UnityEngine.Debug.Log("Play Games: signed in as " + LocalPlayer);
+			UnityEngine.Object.Destroy(gameObject);
+			GPGManager.RaiseAuthenticationSucceeded(LocalPlayer);
+		}
+	}
 
 	public static void init(string clientId, bool requestAppStateScope, bool fetchMetadataAfterAuthentication, bool pauseUnityWhileShowingFullScreenViews)
 	{
@@ -40,9 +54,9 @@ public static class PlayGameServices
 
 	public static void authenticate()
 	{
-		signedIn = true;
-		UnityEngine.Debug.Log("Play Games: signed in as " + LocalPlayer);
-		GPGManager.RaiseAuthenticationSucceeded(LocalPlayer);
+		UnityEngine.Debug.Log("Play Games: authenticate");
+		if (!answer)
+			answer = new UnityEngine.GameObject("PlayGamesSignIn").AddComponent<SignInAnswer>();
 	}
 
 	public static void signOut()
