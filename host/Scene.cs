@@ -185,6 +185,7 @@ public static class Scene
 		Add<MunerisController>("MunerisController", loader).showPromo = true;
 		Add<PurchaseController>("PurchaseController", loader).purchaseAmount = new int[] { 30000, 90000, 420000, 1120000, 2400000 };
 		Add<GoogleGameController>("GoogleGameController", loader);
+		Add<GameCircleController>("GameCircleController", loader);	// for entries with hasAmazonGameCircle
 		Add<HeyzapController>("HeyzapController", loader);
 
 		// The ad plane, seen by its own camera on the HardcodeAd layer; tap AdTexture or AdClose.
@@ -663,6 +664,7 @@ public static class Scene
 		Button(Gui.IAP, over);
 		Button(Gui.Stats, over);
 		Button(Gui.PostScoreFB, over);
+		Button(Gui.GooglePlusScore, over);
 		game.freeGiftButton = Button(Gui.FreeGift, over);
 		game.freeGiftCoinIcon = Add<UISlicedSprite>("FreeGiftCoinIcon", game.freeGiftButton);
 		game.earnCoinButton = Button(Gui.EarnCoins, over);

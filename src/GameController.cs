@@ -1937,7 +1937,7 @@ public class GameController : MonoBehaviour
 			// display leaderboard
 			if (PlayGameServices.isSignedIn())
 			{				
-				PlayGameServices.showLeaderboard ( "YOUR_LEADERBOARD_ID", GPGLeaderboardTimeScope.AllTime );
+				PlayGameServices.showLeaderboard ( GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().scoreLeaderboardID, GPGLeaderboardTimeScope.AllTime );
 			}
 			else
 			{

@@ -127,9 +127,9 @@ public class GoogleGameController : MonoBehaviour {
 		if (!string.IsNullOrEmpty(GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().distanceLeaderboardID)) {
             if (PlayGameServices.isSignedIn())
             {
-                // Sends PlayerData.lastRun rather than the distance argument, so it relies on
-                // lastRun already holding this run when the event fires.
-                PlayGameServices.submitScore(GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().distanceLeaderboardID, PlayerData.lastRun); //Google Game Service
+                // Sends the distance argument: the event fires before updateStats stores this run
+                // in PlayerData.lastRun.
+                PlayGameServices.submitScore(GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().distanceLeaderboardID, distance); //Google Game Service
             }
 		}
 	}
@@ -173,6 +173,9 @@ public class GoogleGameController : MonoBehaviour {
 	}
 	
 	void clickLeaderBoard () {
+		// Signed out, the tap signs in first and the leaderboard opens once it succeeds.
+		_pendingLeaderBoard = !PlayGameServices.isSignedIn();
+		loginGooglePlus();
 	}
 	
 	void clickAchiecement () {
@@ -203,7 +206,7 @@ public class GoogleGameController : MonoBehaviour {
         }
         else
         {
-            PlayGameServices.showLeaderboard("YOUR_LEADERBOARD_ID", GPGLeaderboardTimeScope.AllTime);
+            PlayGameServices.showLeaderboard(GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().scoreLeaderboardID, GPGLeaderboardTimeScope.AllTime);
         }
 	}
 	
