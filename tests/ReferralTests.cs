@@ -45,7 +45,8 @@ public class ReferralTests
 		{
 			var scene = new TestScene();
 			pinged.Wait(5000);
-			for (int i = 0; i < 10; i++) {
+			var connected = typeof(ReferralController).GetField("IsThereConnection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			for (int i = 0; i < 250 && !(listener.IsListening && (bool)connected.GetValue(Referral)); i++) {
 				Thread.Sleep(20);
 				scene.Run("wait 0.04");
 			}

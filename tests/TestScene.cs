@@ -19,6 +19,10 @@ public sealed class TestScene : IDisposable
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
 		Environment.SetEnvironmentVariable("RANDOM_SEED", "7");
+		// The game pings fixed public hosts: tests send every request to this machine (a closed port
+		// unless a test serves one).
+		if (Environment.GetEnvironmentVariable("WWW_HOST") == null)
+			Environment.SetEnvironmentVariable("WWW_HOST", "127.0.0.1:9");
 		if (munerisJson != null)
 			File.WriteAllText(Path.Combine(DataPath, "muneris.json"), munerisJson);
 		Console.SetOut(_output);
