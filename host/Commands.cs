@@ -133,11 +133,14 @@ public static class Commands
 		return g;
 	}
 
-	// An active button that can be pressed now: one whose collider, if it has one, is on.
+	// An active button that can be pressed now: one whose collider, if it has one, is on. Copies
+	// of one prefab share a name, so the text of a button's label names it too.
 	static GameObject Button(string name)
 	{
 		foreach (GameObject g in Engine.Objects)
 			if (g.name == name && IsButton(g)) return g;
+		foreach (GameObject g in Engine.Objects)
+			if (IsButton(g) && g.GetComponentInChildren<UILabel>() != null && g.GetComponentInChildren<UILabel>().text == name) return g;
 		Console.WriteLine("no such button: " + name);
 		return null;
 	}

@@ -395,6 +395,13 @@ public static class Scene
 		answer.questionContinueController = questionPage;
 		answer.uiLabel_Ans = Label("AnswerLabel", answer.gameObject);
 		questionPage.go_btn = answer.gameObject;
+		// Each time a death shows the offer, it asks a question and points its pack button; it
+		// starts hidden, so none is asked at load.
+		ContinueOfferController offer = questionPage.gameObject.AddComponent<ContinueOfferController>();
+		offer.gameController = game;
+		offer.questionContinueController = questionPage;
+		offer.continueIAPBtn = Audio<IAPBtn>("ContinuePack", continuePanel);
+		continuePanel.SetActive(false);
 
 		BuildGameOver(game, Panel("GameOverPanel", ui, State.gameOver));
 
