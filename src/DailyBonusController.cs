@@ -418,6 +418,8 @@ public class DailyBonusController : MonoBehaviour
 	IEnumerator finishGetBonusProcess()
 	{
 		yield return new WaitForSeconds(1.0f);
+		if(OnFinishGetBonusGift != null)
+			OnFinishGetBonusGift();
 	}
 	#endregion
 	

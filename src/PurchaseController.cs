@@ -635,7 +635,7 @@ public class PurchaseController : MonoBehaviour,IMunerisCallback,IProductMessage
 	
 	public bool tryBuyWinPrize()
 	{
-		if (drawCoinsCost >= PlayerData.currency)
+		if (drawCoinsCost > PlayerData.currency)
 		{
 			if(OnPurchaseStoreNotEnoughCoins != null)
 				OnPurchaseStoreNotEnoughCoins();
