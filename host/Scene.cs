@@ -429,6 +429,8 @@ public static class Scene
 		Button(Gui.LeaderBoard, options);
 		Button(Gui.FBRanking, options);
 		game.restore_btn = Button(Gui.RestorePuppy, options);
+		Message("CustomerSupport", options, MunerisController.GetInstance(), "ShowCustomerSupport");
+		Message("MoreApps", options, MunerisController.GetInstance(), "ShowMoreApps");
 		GameSettings_SoundVolume volume = Add<GameSettings_SoundVolume>("SoundVolume", options);
 		volume.slider = volume.gameObject.AddComponent<UISlider>();
 		DebugButton(options, "DebugAddDay", dailyBonusDebug.debugdb.addDay, dailyBonus, game);
