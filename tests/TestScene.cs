@@ -32,6 +32,9 @@ public sealed class TestScene : IDisposable
 	void Start()
 	{
 		Engine.Reset();
+		// A fresh process's statics: the shop leaves its referral handler attached when the referral
+		// controller goes first in the scene's teardown.
+		ReferralController.OnReferralSuccess = null;
 		Muneris.Muneris.ResetForTests();
 		Scene.Build();
 	}
