@@ -63,6 +63,15 @@ public static class Scene
 
 	// ---- helpers ----
 
+	// An inspector choice read from the environment variable of that name, spelled as the value is;
+	// unset, the scene's own value.
+	static T Setting<T>(string name, T value)
+	{
+		string s = Environment.GetEnvironmentVariable(name);
+		if (string.IsNullOrEmpty(s)) return value;
+		return typeof(T).IsEnum ? (T)Enum.Parse(typeof(T), s) : (T)Convert.ChangeType(s, typeof(T));
+	}
+
 	static GameObject Obj(string name, GameObject parent = null, bool active = true)
 	{
 		var g = new GameObject(name);
@@ -214,7 +223,7 @@ public static class Scene
 		info.bundleID = BundleId;
 		info.language = new TextAsset[] { new TextAsset("English", English) };
 		info.gameSeries = GameSeries.Puppies;
-		info.gameControlType = GameControlType.Swipe;
+		info.gameControlType = Setting("GAME_CONTROL_TYPE", GameControlType.Swipe);
 		info.ownedChar = Characters[0];
 		// The store's packages, as the purchase screen shows them while the store sends no others.
 		info.consumablePackageMappings = new ConsumablePackageMapping[] {
@@ -228,6 +237,7 @@ public static class Scene
 		info.canGooglePlayServices = true;
 		info.canContinue = true;
 		info.maxContinueTimes = 2;
+		info.continueByVideo = Setting("CONTINUE_BY_VIDEO", false);
 		info.scoreLeaderboardID = "leaderboard_score";
 		info.distanceLeaderboardID = "leaderboard_distance";
 		info.charPricing.Add(Price(Characters[0], CurrencyType.Coin, 0));
@@ -307,7 +317,8 @@ public static class Scene
 		game.comboGetBonusScore = new int[] { 0, 100, 300, 1000 };
 		game.comboBonusRequirement = new int[] { 0, 10, 20, 30 };
 		game.go_StarUpgradeEff = new GameObject[4];
-		game.continueCurrencyType = CurrencyType.Coin;
+		game.continueCurrencyType = Setting("CONTINUE_CURRENCY_TYPE", CurrencyType.Coin);
+		game.alwaysContinue = Setting("ALWAYS_CONTINUE", false);
 		game.continuePrice = 100;
 		game.checkEnergy = true;
 		game.checkStamina = true;
@@ -351,6 +362,7 @@ public static class Scene
 		GameObject pause = view(UIViewType.Pause);
 		Button(Gui.Resume, pause);
 		Button(Gui.MainMenu, pause);
+		Button(Gui.Restart, pause);
 		Button(Gui.Options, pause);
 
 		BuildDailyBonus(dailyBonus, view(UIViewType.DailyBonus));
@@ -720,7 +732,7 @@ public static class Scene
 		bonus.uibt_CoinLabel = Tweened<TweenColor>(Label("CoinLabel", page).gameObject);
 		bonus.uibt_Coin = Tweened<TweenColor>(Add<UISprite>("Coin", page).gameObject);
 
-		bonus.DrawingMethod = DailyBonusController.LotteryType.AdditionalCoins;
+		bonus.DrawingMethod = Setting("DRAWING_METHOD", DailyBonusController.LotteryType.AdditionalCoins);
 		bonus.bonusAdditionalCoinsMapping = new DailyBonusController.AdditionalCoinsMapping[] {
 			new DailyBonusController.AdditionalCoinsMapping { bonusCoins = new int[] { 500, 1000, 2000, 5000 }, bonusCoinsChances = new float[] { 0.4f, 0.3f, 0.2f, 0.1f } },
 			new DailyBonusController.AdditionalCoinsMapping { bonusCoins = new int[] { 300, 600, 1200, 3000 }, bonusCoinsChances = new float[] { 0.4f, 0.3f, 0.2f, 0.1f } },
