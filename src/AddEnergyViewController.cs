@@ -13,6 +13,11 @@ public class AddEnergyViewController : MonoBehaviour {
         ResetCounter(PlayerData.energy);
     }
 
+    void OnDestroy()
+    {
+        PlayerData.OnEnergyChanged -= ResetCounter;
+    }
+
     void ResetCounter(int c)
     {
         int energy = c;

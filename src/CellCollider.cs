@@ -240,9 +240,9 @@ public class CellCollider : MonoBehaviour
                     // reports nothing, and a full hit gives noLean.
                     if (player.tilt + _playerRadiusX <= targetTiltLeft + this.lean2EdgeWidth || player.tilt - _playerRadiusX >= targetTiltRight - this.lean2EdgeWidth)
                     {
-                        if (!this._hasStumbled1)
+                        if (!this._hasStumbled2)
                         {
-                            this._hasStumbled1 = true;
+                            this._hasStumbled2 = true;
                             result = PlayerController.playerCollisionResult.noLeanStumble;
                         }
                     }

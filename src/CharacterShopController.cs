@@ -598,16 +598,13 @@ public class CharacterShopController : MonoBehaviour {
 	private void updateLockCharacterIcon ()
 	{
 		// Clears the markers, then, for a locked character only, shows the one matching its skill
-		// and sets the level text on the boots, helm and shield markers. The skill markers are
-		// cleared only when showLockedSkills is set.
+		// and sets the level text on the boots, helm and shield markers.
 		this.uis_lockCharacter.gameObject.SetActive (false);
-		if (this.showLockedSkills) {
-			this.go_lockAllSkills.SetActive (false);
-			this.go_lockBoots.SetActive (false);
-			this.go_lockHelm.SetActive (false);
-			this.go_lockShield.SetActive (false);
-			this.go_lockMagnet.SetActive (false);
-		}
+		this.go_lockAllSkills.SetActive (false);
+		this.go_lockBoots.SetActive (false);
+		this.go_lockHelm.SetActive (false);
+		this.go_lockShield.SetActive (false);
+		this.go_lockMagnet.SetActive (false);
 		if (!PlayerData.getCharacterUnlocked (this._currentSelectedCharType)) {
 			switch (this._characterData [this._currentSelectedCharType].playerController.skill) {
 			case PlayerSkill.AllMax:

@@ -508,8 +508,8 @@ public class DailyBonusController : MonoBehaviour
         float[] probabilities = this.bonusMultiplyCoinsMapping[tier].probability;
         // Weighted pick: chances are summed in order until the random value is below the running
         // total. E.g. chances 0.2, 0.5, 0.3 and value 0.6 give sums 0.2, 0.7, so index 1 is
-        // chosen.
-        for (; i < multipliers.Length; i++)
+        // chosen; a value past every earlier total gives the last entry.
+        for (; i < multipliers.Length - 1; i++)
         {
             accumulatedProbiability += probabilities[i];
             if (randomValue < accumulatedProbiability)
@@ -553,7 +553,7 @@ public class DailyBonusController : MonoBehaviour
         int i = 0;
         float accumulatedProbiability = 0f;
         // Same running-total pick as GetBonusMutlply, over the chosen coin table.
-        for (; i < bonusCoins.Length; i++)
+        for (; i < bonusCoins.Length - 1; i++)
         {
             accumulatedProbiability += bonusCoinsChances[i];
             if (randomValue < accumulatedProbiability)

@@ -3029,7 +3029,7 @@ public class GameController : MonoBehaviour
 		}
 		else if(_CurrentScore < 100000 * 1000)
 		{
-			return "75000000 - 999999999";
+			return "75000000 - 99999999";
 		}
 		else if(_CurrentScore < 250000 * 1000)
 		{

@@ -245,7 +245,7 @@ public class HardcodeAdController : MonoBehaviour {
 		
 		// The key comes from ENTRY_KEY. The display cap is parsed from text, so a non-numeric
 		// max_display throws here.
-		adUnitDict.Add(ad["ENTRY_KEY"].ToString(),new AdUnit(ad["ENTRY_KEY"].ToString(),ad["img"].ToString(),www.texture,ad["url"].ToString(),int.Parse(ad["max_display"].ToString())));
+		adUnitDict[ad["ENTRY_KEY"].ToString()] = new AdUnit(ad["ENTRY_KEY"].ToString(),ad["img"].ToString(),www.texture,ad["url"].ToString(),int.Parse(ad["max_display"].ToString()));
 		
 		Debug.Log("[coroutine] add " + ad["ENTRY_KEY"].ToString() + " done");	
 

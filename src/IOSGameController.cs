@@ -29,6 +29,7 @@ public class IOSGameController : MonoBehaviour {
 		}
 		DontDestroyOnLoad(gameObject);
 		_instance = this;
+		addListener();
 
 	}
 

@@ -160,10 +160,9 @@ public class InputController : MonoBehaviour {
         // find one
         if (_currentFingerId == -1)
         {
-            // In the editor the loop reads index 0 only. On a device it walks the touches, but the
-            // break below ends it after the first one, so only the first touch in the list can
-            // start a swipe, and only in its Began phase.
-            for (int i = 0; (Application.isEditor ? 1 : Input.touchCount) > i; i++)
+            // In the editor the loop reads index 0 only, when there is a touch. On a device it walks
+            // the touches until one in its Began phase starts a swipe.
+            for (int i = 0; (Application.isEditor ? Mathf.Min(1, Input.touchCount) : Input.touchCount) > i; i++)
             {
                 t = Input.touches[i];
                 if (GameController.GetInstance().currentGameState == GameController.gameState.characterStore)
@@ -195,7 +194,8 @@ public class InputController : MonoBehaviour {
                         }
                     }
                 }
-                break;
+                if (_currentFingerId != -1)
+                    break;
             }
         }
 
@@ -206,8 +206,8 @@ public class InputController : MonoBehaviour {
             // also if currentfingerId is still valid
             if (Input.touchCount > 0)
             {
-                // If other fingers remain but the tracked one is gone, no match is found and the
-                // id stays set until all fingers lift.
+                // If other fingers remain but the tracked one is gone, the id is dropped so that
+                // another finger can start a swipe.
                 bool env = false;
                 for (int i = 0; i < Input.touchCount; i++)
                 {
@@ -272,6 +272,10 @@ public class InputController : MonoBehaviour {
                     // Remembered so that the lift branch can judge the swipe from where the finger
                     // was last seen.
                     _lastTouchPosition = currentfingerPosition;
+                }
+                else
+                {
+                    _currentFingerId = -1;
                 }
             }
             else

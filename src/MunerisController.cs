@@ -240,8 +240,9 @@ public class MunerisController : MonoBehaviour
         {
             reportEventsRunning = true;
             
-            // Always yields once, even when flushing.
-            yield return new WaitForFixedUpdate();
+            // Yields once, except when flushing: a quit or a pause leaves no later step to wait for.
+            if (reportEventsWaitFrames)
+                yield return new WaitForFixedUpdate();
 
             while (appEvents.Count > 0)
             {

@@ -66,6 +66,7 @@ public class PurchaseController : MonoBehaviour,IMunerisCallback,IProductMessage
 	
 	void onGameInit(){
 		if (MunerisController.GetInstance ().enabled) {
+			PlayerPrefs.SetInt("ProductPackagesQueryTimes", 2);
 			LocalizeIAPPrices ();
 		}
 	}
@@ -151,7 +152,8 @@ public class PurchaseController : MonoBehaviour,IMunerisCallback,IProductMessage
 				return;
 			}
 		}
-		OnPriceUpdated();
+		if (OnPriceUpdated != null)
+			OnPriceUpdated();
 	}
 	
 	public void OnProductPurchaseComplete (ProductPackage productPackage)
@@ -254,7 +256,7 @@ public class PurchaseController : MonoBehaviour,IMunerisCallback,IProductMessage
 	{
 		if (productId == "Coins" || productId == "Money" || productId == "Gem" || productId == "GamePoint")
 		{
-			int value = quantity.Value;
+			int value = quantity ?? 0;
 			if (productId == "Coins" || productId == "Money")
 			{
 				if(OnMoneyReceived!=null)

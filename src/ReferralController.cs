@@ -86,7 +86,6 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	{
 		// Awake runs before any Start, so other scripts can use GetInstance from their own Start.
 		_instance = this;
-		PlayerData.referredFriends += 100;
 
 		StartCoroutine (TestConnection ());
 	}
@@ -321,8 +320,8 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 
 		// Already-submitted codes are kept in PlayerPrefs joined by "_". Because "_" is not a hex
-		// digit, a six-character code can only match one whole stored code.
-		if (verifyReferralCode (s) && (PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty).Contains (s) == false)) {
+		// digit, a six-character code can only match one whole stored code, in either case.
+		if (verifyReferralCode (s) && (PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty).ToUpper ().Contains (s.ToUpper ()) == false)) {
 			string append = PlayerPrefs.HasKey ("REFERRAL_SubmittedCodes") ? PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty) + "_" : string.Empty;
 			PlayerPrefs.SetString ("REFERRAL_SubmittedCodes", append + s);
 			if (OnVerificationSucceeded != null) {
@@ -331,6 +330,7 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 			// A submitted code adds exactly one friend, so only a reward whose threshold equals
 			// the new count is paid.
 			PlayerData.referredFriends++;
+			PlayerData.referralCodeEntered = true;
 			System.Collections.Generic.List<ReferralReward> result = new System.Collections.Generic.List<ReferralReward> ();
 
 			for (int i = 0; i < rewards.Length; i++) {

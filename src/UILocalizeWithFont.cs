@@ -26,8 +26,8 @@ public class UILocalizeWithFont : MonoBehaviour
 	
 	public void Localize()
 	{		
-		// Skips all work when key equals the key applied last time.
-		if (currentKey != key) {       
+		// Skips all work when key and language equal the ones applied last time.
+		if (currentKey != key || mLanguage != Localization.instance.currentLanguage) {       
 		        // An empty key falls back to the label's text, but only before the first
 		        // localization, since mLanguage is set afterwards. After that it falls back to the
 		        // widget's name, and the chosen key is kept in key.

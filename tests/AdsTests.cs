@@ -145,8 +145,9 @@ public class AdsTests
 			Assert.Matches("event: third\n[\\s\\S]*event: first\n[\\s\\S]*event: second ", scene.Run("pause true", "wait 0.1"));
 
 			muneris.Report("last");
+			scene.Run();
 			Engine.SendToAll("OnApplicationQuit", null);
-			Assert.Contains("Muneris event: last", scene.Run("wait 0.1"));
+			Assert.Contains("Muneris event: last", scene.Printed);
 		}
 	}
 

@@ -69,12 +69,16 @@ public class ReferralTests
 	{
 		using (var net = new Network(true))
 		using (TestScene scene = net.Start()) {
-			scene.Run("menu ReferralCodeInput Set friend num");
-			Assert.Contains("ReferralCode: " + PlayerData.referralCode, scene.Run("click Referral", "show"));
+			string shown = scene.Run("click Referral", "show");
+			Assert.Contains("ReferralCode: " + PlayerData.referralCode, shown);
+			Assert.DoesNotContain("FriendCount", shown);
+			Assert.Contains("CodeEnterLabel", shown);
 
-			string shown = scene.Run("type ReferralCodeInput 1BA2B3", "show");
+			shown = scene.Run("type ReferralCodeInput 1BA2B3", "show");
 			Assert.Contains("views: Title > Referral > Referral_success", shown);
 			Assert.Contains("FriendCount: 1", shown);
+			Assert.Contains("CodeEnteredLabel", shown);
+			Assert.DoesNotContain("CodeEnterLabel", shown);
 			Assert.Contains("RewardAmount: 500", shown);
 			Assert.Equal(500, PlayerData.currency);
 			Assert.True(Active("RewardReached1"));

@@ -93,6 +93,45 @@ public class RunTests
 		}
 	}
 
+	// A second finger swipes while the first is held after its swipe, and once the tracked finger
+	// lifts with another still down, a new finger swipes.
+	[Fact]
+	public void AnotherFingerSwipesWhileOneIsHeldOrAfterTheTrackedOneLifts()
+	{
+		using (var scene = new TestScene()) {
+			scene.Run("click TapToStart", "wait 1");
+			PlayerController p = scene.Game.playerController;
+			Fingers(Finger(0, 400, TouchPhase.Began));
+			Fingers(Finger(0, 400, TouchPhase.Moved, 440));
+			Fingers(Finger(0, 400, TouchPhase.Stationary, 440), Finger(1, 400, TouchPhase.Began));
+			Fingers(Finger(0, 400, TouchPhase.Stationary, 440), Finger(1, 200, TouchPhase.Moved));
+			Assert.Equal(-0.5f, p.tilt);
+
+			Fingers(Finger(2, 400, TouchPhase.Began));
+			Fingers(Finger(2, 410, TouchPhase.Moved), Finger(3, 600, TouchPhase.Began));
+			Fingers(Finger(3, 600, TouchPhase.Stationary));
+			Fingers(Finger(3, 600, TouchPhase.Stationary), Finger(4, 400, TouchPhase.Began));
+			Fingers(Finger(3, 600, TouchPhase.Stationary), Finger(4, 600, TouchPhase.Moved));
+			Assert.Equal(0f, p.tilt);
+		}
+	}
+
+	static Touch Finger(int id, float x, TouchPhase phase, float y = 240f)
+	{
+		var t = new Touch();
+		t.fingerId = id;
+		t.position = new Vector2(x, y);
+		t.phase = phase;
+		return t;
+	}
+
+	// One frame with these fingers on the screen.
+	static void Fingers(params Touch[] touches)
+	{
+		foreach (Touch t in touches) Input.HostTouch(t);
+		Engine.Frame();
+	}
+
 	// Combo stars step at 10, 20 and 30 coins after the last step, one step a coin; a stumble
 	// clears the meter and the level; the score adds 5 a coin and the stars' bonuses.
 	[Fact]
@@ -167,6 +206,26 @@ public class RunTests
 		Assert.Equal(expected, c.getCollisionResult(p));
 		if (expected == Result.noLeanStumble)
 			Assert.Equal(Result.none, c.getCollisionResult(p));
+	}
+
+	// Each lean zone of a cell stumbles once: an edge touch of the second after one of the first
+	// still stumbles.
+	[Fact]
+	public void EachLeanZoneStumblesOnce()
+	{
+		CellCollider c = new GameObject("Cell").AddComponent<CellCollider>();
+		c.lean1Active = true; c.lean1Start = 0.2f; c.lean1End = 0.4f; c.lean1Left = -1.1f; c.lean1Right = 0.3f; c.lean1EdgeWidth = 0.2f;
+		c.lean2Active = true; c.lean2Start = 0.6f; c.lean2End = 0.8f; c.lean2Left = -1.1f; c.lean2Right = 0.3f; c.lean2EdgeWidth = 0.2f;
+		PlayerController p = new GameObject("Runner").AddComponent<PlayerController>();
+		p.currentCell = new RoadCell { type = RoadCell.cellType.I_Tile, cellCollider = c };
+		p.currentAction = Action.running;
+		p.tilt = -1f;
+		foreach (float progress in new[] { 0.3f, 0.7f }) {
+			p.cellProgress = progress;
+			p.cellProgressLastFrame = progress - 0.02f;
+			Assert.Equal(Result.noLeanStumble, c.getCollisionResult(p));
+			Assert.Equal(Result.none, c.getCollisionResult(p));
+		}
 	}
 
 	// Pause by button, back key or focus loss, and what the back key does in each state.

@@ -65,6 +65,18 @@ public class SettingsTests
 		}
 	}
 
+	// A localized label follows a change of language, its key unchanged.
+	[Fact]
+	public void ALanguageChangeRelocalizesTheLabels()
+	{
+		using (var scene = new TestScene()) {
+			Localization loc = Localization.instance;
+			loc.languages = new TextAsset[] { loc.languages[0], new TextAsset("Deutsch", "tap_to_start = Tippen zum Start") };
+			loc.currentLanguage = "Deutsch";
+			Assert.Contains("TapToStartLabel: Tippen zum Start", scene.Run("show"));
+		}
+	}
+
 	[Fact]
 	public void AVersionObjectFollowsItsBundleEntryAndAnUnlistedBundleLeavesIt()
 	{

@@ -62,6 +62,18 @@ public class ShopTests
 		}
 	}
 
+	// With showLockedSkills off too, the skill lock markers follow the character shown.
+	[Fact]
+	public void LockMarkersFollowTheCharacterShown()
+	{
+		using (var scene = new TestScene()) {
+			Shop.showLockedSkills = false;
+			Open(scene);
+			Assert.Contains("LockMagnet: Magnet", scene.Run("click NextCharacter", "show"));
+			Assert.DoesNotContain("LockMagnet", scene.Run("click PreviousCharacter", "show"));
+		}
+	}
+
 	[Fact]
 	public void InAppCharactersGoToTheStoreAndFriendCharactersToInvites()
 	{

@@ -7,7 +7,8 @@ public class StoreTests
 	const string Packages = @"{""packages"": [
 		{""id"": ""coinpack1"", ""name"": ""Coins"", ""price"": 0.99, ""localPrice"": ""$0.99"", ""bundles"": [{""productId"": ""Coins"", ""quantity"": 35000}]},
 		{""id"": ""gempack1"", ""name"": ""Gems"", ""price"": 0.99, ""bundles"": [{""productId"": ""Gem"", ""quantity"": 12}]},
-		{""id"": ""charpack1"", ""name"": ""Puppy"", ""price"": 0.99, ""bundles"": [{""productId"": ""com.example.runner.charpack1"", ""quantity"": 1}]}]}";
+		{""id"": ""charpack1"", ""name"": ""Puppy"", ""price"": 0.99, ""bundles"": [{""productId"": ""com.example.runner.charpack1"", ""quantity"": 1}]},
+		{""id"": ""coinpack2"", ""name"": ""Mixed"", ""price"": 2.99, ""bundles"": [{""productId"": ""Coins""}, {""productId"": ""Gem"", ""quantity"": 3}]}]}";
 
 	[Fact]
 	public void StoreSellsAHeadStartAndThePurchaseScreenAnswersUnpaid()
@@ -81,6 +82,7 @@ public class StoreTests
 	[InlineData("coins")]
 	[InlineData("gems")]
 	[InlineData("character")]
+	[InlineData("no quantity")]
 	public void PaidPurchaseDeliversItsGoods(string goods)
 	{
 		using (var scene = new TestScene(Packages)) {
@@ -92,6 +94,11 @@ public class StoreTests
 			} else if (goods == "gems") {
 				Assert.Contains("Popup: You've received 12 Gems!", scene.Run("click GemPack"));
 				Assert.Equal(12, PlayerData.gems);
+			} else if (goods == "no quantity") {
+				// A bundle without a quantity gives none and leaves the next bundle delivered.
+				scene.Run("click CoinPack2");
+				Assert.Equal(0, PlayerData.currency);
+				Assert.Equal(3, PlayerData.gems);
 			} else {
 				Assert.False(PlayerData.getCharacterUnlocked("Puppy_4"));
 				PurchaseController.GetInstance().purchaseCharacter("Puppy_4");
@@ -113,6 +120,11 @@ public class StoreTests
 			Assert.Contains("CoinPack1Price: USD 0.99", shown);
 			Assert.Contains("GemPackPrice: USD 0.99", shown);
 			Assert.Contains("CoinPack5Quantity: 2400000", shown);
+
+			// With no price button left to tell, a finished query still ends without an error.
+			foreach (GameObject g in Engine.Objects)
+				if (g.GetComponent<IAPBtn>() != null) UnityEngine.Object.DestroyImmediate(g);
+			Muneris.VirtualStore.VirtualStore.QueryProductPackages(new Muneris.VirtualStore.ProductPackageQuery());
 		}
 	}
 
@@ -135,6 +147,10 @@ public class StoreTests
 			Assert.Equal(9999998, stored);
 			for (int i = 1; i <= 5; i++)
 				Assert.True(Engine.Find("Energy" + i, false).activeSelf);
+			GameObject gone = Engine.Find("Energy1", false);
+			scene.Restart();
+			PlayerData.energy = 0;
+			Assert.True(gone.activeSelf);
 
 			PurchaseController store = PurchaseController.GetInstance();
 			PlayerData.currency = 499;

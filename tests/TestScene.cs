@@ -48,6 +48,9 @@ public sealed class TestScene : IDisposable
 		return _output.ToString();
 	}
 
+	// What the game printed since the last Run.
+	public string Printed { get { return _output.ToString(); } }
+
 	// Quits the game (saves written) and starts it again on the same data folder.
 	public void Restart()
 	{
