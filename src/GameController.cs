@@ -2531,7 +2531,7 @@ public class GameController : MonoBehaviour
 	{
 		// Unity's bool conversion is false for a destroyed object as well as for null, so the icon
 		// sync is skipped while no live character exists.
-		if((bool)playerController)
+		if(playerController)
 		{
 			puMagnet.transform.gameObject.SetActive(playerController.magnetActive);
 			puInvis.transform.gameObject.SetActive(playerController.isInvisible);
@@ -2573,7 +2573,7 @@ public class GameController : MonoBehaviour
 		// is hidden so an earlier run's highlight does not stay on.
 		if (_CurrentScore > PlayerData.highestScore)
 		{
-			if((bool)reachHighestScoreStar)
+			if(reachHighestScoreStar)
 			{
 				reachHighestScoreStar.SetActive(true);
 			}
@@ -2587,7 +2587,7 @@ public class GameController : MonoBehaviour
 		}
 		else
 		{
-			if((bool)reachHighestScoreStar)
+			if(reachHighestScoreStar)
 			{
 				reachHighestScoreStar.SetActive(false);
 			}
