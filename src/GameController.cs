@@ -1949,7 +1949,7 @@ public class GameController : MonoBehaviour
 		case GuiEvents.GuiEventType.ChangeCamera:
 			// Mathf.Repeat over 2 toggles between the first two camera modes: 0 becomes 1 and 1
 			// becomes 0.
-			CameraController.gameCameraMode = (CameraController.GameCameraMode)((int)Mathf.Repeat((float)((int)CameraController.gameCameraMode + 1), 2));
+			CameraController.gameCameraMode = (CameraController.GameCameraMode)((int)Mathf.Repeat((int)CameraController.gameCameraMode + 1, 2));
 			break;
 			
 		case GuiEvents.GuiEventType.FreeGift:
