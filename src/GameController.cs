@@ -1397,8 +1397,6 @@ public class GameController : MonoBehaviour
 			
 			int numPowerUpsUsed			= numPowerupsCollected;
 			
-			int currentScore			= _CurrentScore;										
-			
 			_CurrentScore = achievedMissionCount 
 							* (distance
 							+ 5 * coin
