@@ -1642,7 +1642,7 @@ public class GameController : MonoBehaviour
 			temp.transform.localPosition = Vector3.zero;
 		}
 		
-		uiLabel_ComboSoreAdd.color = new Color(1,1,1,1);
+		uiLabel_ComboSoreAdd.color = Color.white;
 		uiLabel_ComboSoreAdd.text = "+" + comboGetBonusScore[_StarSegmentLevel].ToString();
 		tc_ComboScoreAdd.Reset();
 		tt_ComboScoreAdd.Reset();
@@ -2889,19 +2889,19 @@ public class GameController : MonoBehaviour
 	
 	public void resetMagnet()
 	{
-		this.puMagnet.color = new Color(1,1,1,1);
+		this.puMagnet.color = Color.white;
 		tc_Magnet.enabled = false;
 	}
 	
 	public void resetInvi()
 	{		
-		this.puInvis.color = new Color(1,1,1,1);
+		this.puInvis.color = Color.white;
 		tc_Invis.enabled = false;
 	}
 	
 	public void resetBoost()
 	{
-		this.puBoost.color = new Color(1,1,1,1);
+		this.puBoost.color = Color.white;
 		tc_Boost.enabled = false;
 	}
 	
