@@ -430,9 +430,9 @@ public class GameController : MonoBehaviour
 	/// draw needs at least 500 coins, and under the Multiplier lottery its button is left as it
 	/// was.
 	/// </summary>
-	void OnApplicationFocus(bool b)
+	void OnApplicationFocus(bool focus)
 	{
-		if(b)	// When focus back on the game
+		if(focus)	// When focus back on the game
 		{
 			if(GameController.GetCurrentGameState() == GameController.gameState.gameOver)
 			{
@@ -1771,11 +1771,11 @@ public class GameController : MonoBehaviour
 	/// Records the old state, stores the new one and raises OnGameStateChanged with both. It does
 	/// not refresh the power-up icons, which is why callers follow it with SetGUIStates.
 	/// </summary>
-	public void changeGameState(gameState gs)
+	public void changeGameState(gameState newState)
 	{
 		gameState previousGameState = currentGameState;
 		
-		currentGameState = gs;
+		currentGameState = newState;
 		
 		Debug.Log("CHANGEGAMESTATE: " + currentGameState.ToString());
 		
@@ -2783,9 +2783,9 @@ public class GameController : MonoBehaviour
 	/// numCoinsUsedLastRound and restarted. The field is written directly, so
 	/// OnNumCoinsUsedInThisRoundChanged is not raised for this reset.
 	/// </summary>
-	private void onThemeChangeCompleted(RoadTheme rt)
+	private void onThemeChangeCompleted(RoadTheme theme)
 	{
-		_nextThemeName = rt.themeName;
+		_nextThemeName = theme.themeName;
 		
 		_numOfThemePerGame++;
 		
@@ -3451,11 +3451,11 @@ public class GameController : MonoBehaviour
 	/// Forwards the native alert's button text to DialogController.OnDialogClicked, which reaches
 	/// onDialogClicked through the subscription made in addListener.
 	/// </summary>
-	void alertButtonClickedEvent( string str )
+	void alertButtonClickedEvent( string buttonText )
 	{
-		Debug.Log("ALERTBUTTONCLICKEDEVENT " + str);
+		Debug.Log("ALERTBUTTONCLICKEDEVENT " + buttonText);
 		
-		DialogController.OnDialogClicked(str);
+		DialogController.OnDialogClicked(buttonText);
 	}
 	
 	/// <summary>
