@@ -1637,9 +1637,9 @@ public class GameController : MonoBehaviour
 		
 		if(go_StarUpgradeEff[_StarSegmentLevel] != null)
 		{
-			GameObject temp = (GameObject)GameObject.Instantiate(go_StarUpgradeEff[_StarSegmentLevel]);
-			temp.transform.parent = tran_StarUpgrade;
-			temp.transform.localPosition = Vector3.zero;
+			GameObject starEffect = (GameObject)GameObject.Instantiate(go_StarUpgradeEff[_StarSegmentLevel]);
+			starEffect.transform.parent = tran_StarUpgrade;
+			starEffect.transform.localPosition = Vector3.zero;
 		}
 		
 		uiLabel_ComboSoreAdd.color = Color.white;
