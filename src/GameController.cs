@@ -1198,7 +1198,7 @@ public class GameController : MonoBehaviour
 		{			
 			playerController.reset();
 			
-			PlayerController.PlayerEvent += new PlayerController.PlayerEventHandler(playerEvent);
+			PlayerController.PlayerEvent += playerEvent;
 			
 			_playerInitialised = true;
 		}
@@ -2693,8 +2693,8 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	void addListener()
 	{
-		PurchaseController.OnMoneyReceived += new System.Action<int, string>(onIAPMoneyReceived);
-		PurchaseController.OnGemReceived += new System.Action<int, string>(onIAPGemReceived);
+		PurchaseController.OnMoneyReceived += onIAPMoneyReceived;
+		PurchaseController.OnGemReceived += onIAPGemReceived;
 		
 		RoadController.OnThemeChangeCompleted += onThemeChangeCompleted;
 		
@@ -2739,8 +2739,8 @@ public class GameController : MonoBehaviour
 	
 	void removeListener()
 	{		
-		PurchaseController.OnMoneyReceived -= new System.Action<int, string>(onIAPMoneyReceived);
-		PurchaseController.OnGemReceived -= new System.Action<int, string>(onIAPGemReceived);
+		PurchaseController.OnMoneyReceived -= onIAPMoneyReceived;
+		PurchaseController.OnGemReceived -= onIAPGemReceived;
 		
 		RoadController.OnThemeChangeCompleted -= onThemeChangeCompleted;
 		
@@ -2770,7 +2770,7 @@ public class GameController : MonoBehaviour
 
 		PuppyRestoreController.OnPuppiesRestored -= onPuppiesRestored;
 		
-		PlayerController.PlayerEvent -= new PlayerController.PlayerEventHandler(playerEvent);
+		PlayerController.PlayerEvent -= playerEvent;
 	}
 	
 	private void onPuppiesRestored()
