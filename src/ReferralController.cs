@@ -143,53 +143,53 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	/// </summary>
 	string generateReferralCode ()
 	{
-		string s = Muneris.Muneris.GetDeviceId ().InstallId;
+		string installId = Muneris.Muneris.GetDeviceId ().InstallId;
 		Debug.Log ("Muneris: GetDeviceId: InstallId: " + Muneris.Muneris.GetDeviceId ().InstallId.ToString ());
 		// The install ID needs at least five hex characters, or Substring or int.Parse throws.
-		string s1 = s.Substring (0, 5); 
-		int d = 0;
+		string firstFive = installId.Substring (0, 5); 
+		int digitSum = 0;
 		for (int i = 0; i < 5; i++) {
-			d += int.Parse (s1.Substring (i, 1), System.Globalization.NumberStyles.HexNumber);
+			digitSum += int.Parse (firstFive.Substring (i, 1), System.Globalization.NumberStyles.HexNumber);
 		}
-		return (s1.Substring (0, 1) + (d % 16).ToString ("X") + s1.Substring (1, 4)).ToUpper ();
+		return (firstFive.Substring (0, 1) + (digitSum % 16).ToString ("X") + firstFive.Substring (1, 4)).ToUpper ();
 	}
 
 	/// <summary>
 	/// Accepts only six hex characters whose second character equals the sum of the other five mod
 	/// 16, and rejects the player's own code in any letter case.
 	/// </summary>
-	bool verifyReferralCode (string s)
+	bool verifyReferralCode (string code)
 	{
-		if (s.Length != 6)
+		if (code.Length != 6)
 			return false;
 
-		if (PlayerData.referralCode.ToLower () == s.ToLower ())
+		if (PlayerData.referralCode.ToLower () == code.ToLower ())
 			return false;
 
-		int k = 0;
+		int digitSum = 0;
 		for (int i = 0; i < 6; i++) {
 			if (i == 1)
 				continue;
-			int flag = 0;
-			if (!int.TryParse (s.Substring (i, 1), System.Globalization.NumberStyles.HexNumber, null, out flag)) {
+			int digit = 0;
+			if (!int.TryParse (code.Substring (i, 1), System.Globalization.NumberStyles.HexNumber, null, out digit)) {
 				return false;
 			}
-			k += flag;
+			digitSum += digit;
 		}
 			
-		int j = 0;
-		if (!int.TryParse (s.Substring (1, 1), System.Globalization.NumberStyles.HexNumber, null, out j)) {
+		int checkDigit = 0;
+		if (!int.TryParse (code.Substring (1, 1), System.Globalization.NumberStyles.HexNumber, null, out checkDigit)) {
 			Debug.LogWarning ("j false");
 			return false;
 		}
 
-		// For "1BA2B3", k = 27 and j = 11, and 27 mod 16 = 11, so the code passes.
-		if (k % 16 != j) {
-			Debug.LogWarning ("% false " + k + " " + j);
+		// For "1BA2B3", digitSum = 27 and checkDigit = 11, and 27 mod 16 = 11, so the code passes.
+		if (digitSum % 16 != checkDigit) {
+			Debug.LogWarning ("% false " + digitSum + " " + checkDigit);
 			return false;
 		}
 
-		Debug.LogWarning (string.Empty + k + " " + j);
+		Debug.LogWarning (string.Empty + digitSum + " " + checkDigit);
 		return true;
 	}
 
@@ -310,7 +310,7 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 	}
 
-	void submitReferralCode (string s)
+	void submitReferralCode (string code)
 	{
 		// The input is cleared before any check, so even a rejected code is wiped from the field.
 		inputLabel.text = string.Empty;
@@ -321,9 +321,9 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 
 		// Already-submitted codes are kept in PlayerPrefs joined by "_". Because "_" is not a hex
 		// digit, a six-character code can only match one whole stored code, in either case.
-		if (verifyReferralCode (s) && (PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty).ToUpper ().Contains (s.ToUpper ()) == false)) {
+		if (verifyReferralCode (code) && (PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty).ToUpper ().Contains (code.ToUpper ()) == false)) {
 			string append = PlayerPrefs.HasKey ("REFERRAL_SubmittedCodes") ? PlayerPrefs.GetString ("REFERRAL_SubmittedCodes", string.Empty) + "_" : string.Empty;
-			PlayerPrefs.SetString ("REFERRAL_SubmittedCodes", append + s);
+			PlayerPrefs.SetString ("REFERRAL_SubmittedCodes", append + code);
 			if (OnVerificationSucceeded != null) {
 				OnVerificationSucceeded ();
 			}
@@ -359,14 +359,14 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	[ContextMenu("code")]
 	void d_gen ()
 	{
-		string s = generateReferralCode ();
+		string code = generateReferralCode ();
 		// The generated code is the player's own, which verifyReferralCode rejects, so the stored
 		// code is set aside while the checksum is checked.
 		string own = PlayerData.referralCode;
 		PlayerData.referralCode = string.Empty;
-		bool flag = verifyReferralCode (s);
+		bool valid = verifyReferralCode (code);
 		PlayerData.referralCode = own;
-		UnityEngine.Debug.LogWarning (s + " " + flag);
+		UnityEngine.Debug.LogWarning (code + " " + valid);
 	}
 
 	/// <summary>
