@@ -205,9 +205,9 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		if (!PlayerData.referralCodeShared)
 			return;
 
-		int fd = PlayerData.referredFriends;
-		int ofd = fd;
-		if (fd >= 20) {
+		int friends = PlayerData.referredFriends;
+		int oldFriends = friends;
+		if (friends >= 20) {
 			return;
 		}
 
@@ -218,24 +218,24 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 			return;
 		}
 			
-		DateTime d = System.DateTime.Parse (PlayerData.lastTimeCheckReferral);
+		DateTime lastCheckDay = System.DateTime.Parse (PlayerData.lastTimeCheckReferral);
 		// Days roll over at 04:00 rather than midnight. A check at 02:00 on the 10th counts as the
 		// 9th, and a check at 05:00 on the 11th gives 2 days, so there are two rolls.
-		if (d.Hour < 4) {
-			d = d.AddDays (-1);
+		if (lastCheckDay.Hour < 4) {
+			lastCheckDay = lastCheckDay.AddDays (-1);
 		}
 
-		d = new DateTime (d.Year, d.Month, d.Day);
+		lastCheckDay = new DateTime (lastCheckDay.Year, lastCheckDay.Month, lastCheckDay.Day);
 
-		DateTime n = System.DateTime.Now;
-		if (n.Hour < 4) {
-			n = n.AddDays (-1);
+		DateTime today = System.DateTime.Now;
+		if (today.Hour < 4) {
+			today = today.AddDays (-1);
 		}
 
-		n = new DateTime (n.Year, n.Month, n.Day);
+		today = new DateTime (today.Year, today.Month, today.Day);
 
 		// Both dates are truncated to midnight, so the difference is a whole number of days.
-		double day = n.Subtract (d).TotalDays;
+		double day = today.Subtract (lastCheckDay).TotalDays;
 
 		if (day < 1d)
 			return;
@@ -246,17 +246,17 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 
 		// One weighted roll per elapsed day; the loop stops early once 20 is reached.
-		for (; (day >= 1d) && fd < 20; day--) {
-			float temp_rand = UnityEngine.Random.Range (0f, totalchance);
+		for (; (day >= 1d) && friends < 20; day--) {
+			float draw = UnityEngine.Random.Range (0f, totalchance);
 
 			float chanceWeight = 0f;
 			for (int i = 0; i < chanceReferral.Length; i++) {
 				chanceWeight += chanceReferral [i];
 				// The cumulative weights pick the first index whose running sum exceeds the draw.
 				// With a draw of 0.5, the sums are 0.35 and then 0.70, so index 1 adds one friend.
-				if (temp_rand < chanceWeight) {
+				if (draw < chanceWeight) {
 					// Clamped so that a large roll cannot push the count past 20.
-					fd = Mathf.Clamp (fd + i, fd, 20);
+					friends = Mathf.Clamp (friends + i, friends, 20);
 					Debug.LogWarning ("add fd: " + i);
 					break;
 				}
@@ -266,14 +266,14 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 
 
 		PlayerData.lastTimeCheckReferral = System.DateTime.Now.ToString ();
-		PlayerData.referredFriends = fd;
+		PlayerData.referredFriends = friends;
 
 		System.Collections.Generic.List<ReferralReward> result = new System.Collections.Generic.List<ReferralReward> ();
 
 		// Rewards whose threshold lies in the range (old count, new count] are granted once each,
 		// so a multi-friend jump can pay several rewards.
 		for (int i = 0; i < rewards.Length; i++) {
-			if ((ofd < rewards [i].friends) && (rewards [i].friends <= fd)) {
+			if ((oldFriends < rewards [i].friends) && (rewards [i].friends <= friends)) {
 				result.Add (rewards [i].reward);
 				receiveReward (rewards [i].reward);
 			}
@@ -375,9 +375,9 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 	/// </summary>
 	void updateReferralStatus ()
 	{
-		int num = PlayerData.referredFriends;
+		int friends = PlayerData.referredFriends;
 		for (int i = 0; i < rewards.Length; i++) {
-			if (rewards [i].friends <= num) {
+			if (rewards [i].friends <= friends) {
 				rewardStatus [i].SetActive (true);
 			} else {
 				rewardStatus [i].SetActive (false);
@@ -385,12 +385,12 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 
 		if (uil_fdNum) {
-			uil_fdNum.text = num.ToString ();
+			uil_fdNum.text = friends.ToString ();
 		} else {
 			Debug.LogError ("NullReferenceException: uil fdnum");
 		}
 		if (uil_fd_label) {
-			if (num == 1) {
+			if (friends == 1) {
 				uil_fd_label.text = Localization.instance.Get ("Friend");
 			} else {
 				uil_fd_label.text = Localization.instance.Get ("Friends");
@@ -400,7 +400,7 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 
 		// With zero friends, both the number and its label are hidden.
-		if (num == 0) {
+		if (friends == 0) {
 			if (uil_fdNum) {
 				uil_fdNum.gameObject.SetActive (false);
 			} else {
