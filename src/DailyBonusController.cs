@@ -152,9 +152,9 @@ public class DailyBonusController : MonoBehaviour
 		}
 	}
 	
-	void OnApplicationPause(bool b)
+	void OnApplicationPause(bool paused)
 	{
-		if(b==false)
+		if(paused==false)
 		{
 		}
 	}

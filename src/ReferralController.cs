@@ -130,9 +130,9 @@ public class ReferralController : MonoBehaviour, IMunerisCallback, IFacebookDial
 		}
 	}
 
-	void OnApplicationPause (bool b)
+	void OnApplicationPause (bool paused)
 	{
-		if (!b) {
+		if (!paused) {
 		}
 	}
 
