@@ -922,15 +922,15 @@ public static class PlayerData
 	public static bool getMission(MissionsController.MissionList mission)
 	{
 		// get the value
-		string s = mission.ToString();
-		if(!PlayerPrefs.HasKey(s))
+		string key = mission.ToString();
+		if(!PlayerPrefs.HasKey(key))
 		{
 			return false;
 		}
 
 		bool result;
 
-		if(!bool.TryParse(Decrypt(PlayerPrefs.GetString(s)), out result))
+		if(!bool.TryParse(Decrypt(PlayerPrefs.GetString(key)), out result))
 			return false;
 
 		return result;
