@@ -120,9 +120,8 @@ public class CharacterShopController : MonoBehaviour {
 		// call reads previewOrder.
 		CharacterShopController._instance = this;
 		_characterData = new Dictionary<string, CharacterShopController.CharacterData> ();
-		CharacterShopController.CharacterData[] array = storeCharacterData;
-		for (int i = 0; i < array.Length; i++) {
-			CharacterShopController.CharacterData characterData = array [i];
+		for (int i = 0; i < storeCharacterData.Length; i++) {
+			CharacterShopController.CharacterData characterData = storeCharacterData [i];
 			_characterData [characterData.charType] = characterData;
 		}
 		if (GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().hasXmasOrder){
