@@ -213,7 +213,7 @@ public class CharacterShopController : MonoBehaviour {
 		}
 	}
 	
-	private void OnApplicationPause (bool b)
+	private void OnApplicationPause (bool paused)
 	{
 	}
 	
@@ -371,9 +371,9 @@ public class CharacterShopController : MonoBehaviour {
 		this.cameraController.camMode = CameraController.cameraMode.characterStore;
 	}
 	
-	public void enableShop (bool b)
+	public void enableShop (bool enable)
 	{
-		if (b) {
+		if (enable) {
 			// Cancels a pending closeShop, so a shop reopened within a second is not hidden by the
 			// earlier close. The Go button shows only while restarting, though updateCharPrice may
 			// override it later in this call.
@@ -520,9 +520,9 @@ public class CharacterShopController : MonoBehaviour {
 		}
 	}
 	
-	private void enableUpgradePanel (bool b)
+	private void enableUpgradePanel (bool open)
 	{
-		// For a locked character the panel is always forced shut, whatever b says: both tweens are
+		// For a locked character the panel is always forced shut, whatever open says: both tweens are
 		// disabled, the hide tween is played and the flag is cleared.
 		if (!PlayerData.getCharacterUnlocked (this._currentSelectedCharType)) {
 			this._isInUpgradePanel = false;
@@ -533,9 +533,9 @@ public class CharacterShopController : MonoBehaviour {
 			this.characterStoreUpgradeBtn.uiBtnTween_HideUpgrade.eventReceiver = InputController.GetInstance().gameObject;
 			return;
 		}
-		// Otherwise, b sets the flag and enables only the tween that animates the opposite change,
+		// Otherwise, open sets the flag and enables only the tween that animates the opposite change,
 		// so the next press reverses the current state.
-		if (b) {
+		if (open) {
 			this._isInUpgradePanel = true;
 			// The upgrade buttons are refreshed before the panel becomes visible.
 			this.updateCharUpgradeItem ();
