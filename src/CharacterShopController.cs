@@ -762,15 +762,15 @@ public class CharacterShopController : MonoBehaviour {
 				characterStoreTutorData.tt_tutor.Play (true);
 			}
 		}
-		CharacterShopController.CharacterStoreTutorData characterStoreTutorData2 = this.characterStoreTutorData [page];
+		CharacterShopController.CharacterStoreTutorData shownPage = this.characterStoreTutorData [page];
 		// A page with a shadow start re-aims the shadow tween from start to end and replays it. A
 		// page without one leaves the shadow as it was.
-		if (characterStoreTutorData2.characterShadowStart != null) {
+		if (shownPage.characterShadowStart != null) {
 			if (!this.tt_shadowPage.gameObject.active) {
 				this.tt_shadowPage.gameObject.SetActive (true);
 			}
-			this.tt_shadowPage.from = characterStoreTutorData2.characterShadowStart;
-			this.tt_shadowPage.to = characterStoreTutorData2.characterShadowEnd;
+			this.tt_shadowPage.from = shownPage.characterShadowStart;
+			this.tt_shadowPage.to = shownPage.characterShadowEnd;
 			this.tt_shadowPage.Reset ();
 			this.tt_shadowPage.Play (true);
 		}
