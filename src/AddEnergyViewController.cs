@@ -18,10 +18,8 @@ public class AddEnergyViewController : MonoBehaviour {
         PlayerData.OnEnergyChanged -= ResetCounter;
     }
 
-    void ResetCounter(int c)
+    void ResetCounter(int energy)
     {
-        int energy = c;
-
         for (int i = 1; i <= 5; i++)
         {
             counter[i - 1].gameObject.SetActive(i <= energy);
