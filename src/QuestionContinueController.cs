@@ -59,9 +59,9 @@ public class QuestionContinueController : MonoBehaviour {
 
     }
 
-    void onCountDownUpdated(int i)
+    void onCountDownUpdated(int secondsLeft)
     {
-        this.updateCountDownLabel(i);
+        this.updateCountDownLabel(secondsLeft);
     }
 
 
@@ -69,13 +69,13 @@ public class QuestionContinueController : MonoBehaviour {
     /// <summary>
     /// Timeout is treated the same as a wrong answer: the run ends.
     /// </summary>
-    void onCountDownCompleted(string s)
+    void onCountDownCompleted(string questionId)
     {
         gameController.toMissionReport();        
     }
-    void updateCountDownLabel(int i)
+    void updateCountDownLabel(int secondsLeft)
     {
-        uiLabel_CountDown.text = i.ToString();
+        uiLabel_CountDown.text = secondsLeft.ToString();
     }
   
 
