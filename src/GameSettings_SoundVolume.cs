@@ -11,7 +11,7 @@ public class GameSettings_SoundVolume : MonoBehaviour {
 		slider.sliderValue = PlayerData.settingsSoundVolume;
 	}
 	
-	void OnSliderChange(float val) {
-		PlayerData.settingsSoundVolume = val;
+	void OnSliderChange(float volume) {
+		PlayerData.settingsSoundVolume = volume;
 	}
 }
