@@ -208,18 +208,18 @@ public class InputController : MonoBehaviour {
             {
                 // If other fingers remain but the tracked one is gone, the id is dropped so that
                 // another finger can start a swipe.
-                bool env = false;
+                bool trackedFingerFound = false;
                 for (int i = 0; i < Input.touchCount; i++)
                 {
                     if (Input.touches[i].fingerId == _currentFingerId)
                     {
-                        env = true;
+                        trackedFingerFound = true;
                         t = Input.touches[i];
                         break;
                     }
                 }
                 
-                if (env)
+                if (trackedFingerFound)
                 {
                     Vector3 currentfingerPosition = t.position;
                     // Offsets are start minus current. A positive deltaX means the finger moved
@@ -231,7 +231,7 @@ public class InputController : MonoBehaviour {
                     // Threshold in pixels: with dpc 145.5, moveCmToActive 0.3 and sensitivity 0.5,
                     // it is 145.5 × 0.3 × 1.5 ≈ 65.5. Sensitivity 1 gives ≈ 43.6, and sensitivity
                     // 0 gives ≈ 87.3.
-                    float r_width = dpc * moveCmToActive * (1f + (1f - _sensitivity));
+                    float threshold = dpc * moveCmToActive * (1f + (1f - _sensitivity));
 
                     //wont move to more then 30 degrees
                     //or tan30 = 0.5773502691896257645091487805
@@ -243,13 +243,13 @@ public class InputController : MonoBehaviour {
                         // need only the threshold itself. A move with no horizontal part divides
                         // by zero, giving infinity or NaN; both fail the comparison and fall
                         // through to the vertical branch.
-                        if (_deltaX > r_width * 1.25F)
+                        if (_deltaX > threshold * 1.25F)
                         {
                             raiseEvent(inputAction.swipeLeft);
                             _currentFingerId = -1;
                         }
 
-                        if (_deltaX < -r_width * 1.25F)
+                        if (_deltaX < -threshold * 1.25F)
                         {
                             raiseEvent(inputAction.swipeRight);
                             _currentFingerId = -1;
@@ -258,12 +258,12 @@ public class InputController : MonoBehaviour {
                     }
                     else
                     {
-                        if (_deltaY > r_width)
+                        if (_deltaY > threshold)
                         {
                             raiseEvent(inputAction.swipeDown);
                             _currentFingerId = -1;
                         }
-                        if (_deltaY < -r_width)
+                        if (_deltaY < -threshold)
                         {
                             raiseEvent(inputAction.swipeUp);
                             _currentFingerId = -1;
@@ -288,20 +288,20 @@ public class InputController : MonoBehaviour {
                 float _deltaX = _v_startPosition.x - FingerStopped.x;
                 float _deltaY = _v_startPosition.y - FingerStopped.y;
 
-                float r_width = dpc * moveCmToActive * (1f + (1f - _sensitivity)) * 0.2f;
+                float threshold = dpc * moveCmToActive * (1f + (1f - _sensitivity)) * 0.2f;
 
                 //wont move to more then 30 degrees
                 //or tan30 = 0.5773502691896257645091487805
                 //or tan30 in radians, 30*Mathf.PI/180 = 0.5235987755982988730771072306187
                 if (Mathf.Abs(_deltaY) / Mathf.Abs(_deltaX) < Mathf.Tan(30 * Mathf.PI / 180))
                 {
-                    if (_deltaX > r_width * 1.25F)
+                    if (_deltaX > threshold * 1.25F)
                     {
                         raiseEvent(inputAction.swipeLeft);
                         _currentFingerId = -1;
                     }
 
-                    if (_deltaX < -r_width * 1.25F)
+                    if (_deltaX < -threshold * 1.25F)
                     {
                         raiseEvent(inputAction.swipeRight);
                         _currentFingerId = -1;
@@ -309,12 +309,12 @@ public class InputController : MonoBehaviour {
                 }
                 else
                 {
-                    if (_deltaY > r_width)
+                    if (_deltaY > threshold)
                     {
                         raiseEvent(inputAction.swipeDown);
                         _currentFingerId = -1;
                     }
-                    if (_deltaY < -r_width)
+                    if (_deltaY < -threshold)
                     {
                         raiseEvent(inputAction.swipeUp);
                         _currentFingerId = -1;
