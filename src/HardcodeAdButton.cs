@@ -39,13 +39,13 @@ public class HardcodeAdButton : MonoBehaviour {
 
 	}
 
-	void onGameStateChanged(GameController.gameState arg1, GameController.gameState arg2) {
+	void onGameStateChanged(GameController.gameState lastGameState, GameController.gameState gameState) {
 
-		Debug.Log ("hardcodeadbutton: ongamestatechanged: " + arg2.ToString ());
+		Debug.Log ("hardcodeadbutton: ongamestatechanged: " + gameState.ToString ());
 
 		// Only the second state argument is checked; other state changes leave the button as it
 		// is.
-		if (arg2 == GameController.gameState.startMenu) {
+		if (gameState == GameController.gameState.startMenu) {
 			UpdateButton ();
 		}
 	}

@@ -327,7 +327,7 @@ public class InputController : MonoBehaviour {
         }
     }
 
-	void onGameStateChanged(GameController.gameState arg1, GameController.gameState arg2) {
+	void onGameStateChanged(GameController.gameState lastGameState, GameController.gameState gameState) {
 		activeInputControlRelated();
 	}
 
