@@ -8,13 +8,13 @@ public class InputBtn : MonoBehaviour {
 	public InputController inputController;
 	public InputBtnType inputBtnType;
 	
-	void OnPress (bool b) {
-        Debug.Log("InputBtn OnPress " + b.ToString());
-		pressed(b);
+	void OnPress (bool isPressed) {
+        Debug.Log("InputBtn OnPress " + isPressed.ToString());
+		pressed(isPressed);
 	}
 
-	void pressed (bool b) {
-		if (!b)
+	void pressed (bool isPressed) {
+		if (!isPressed)
 			return;
 		inputController.pressedBtn(inputBtnType);
 	}
