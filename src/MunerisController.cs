@@ -226,10 +226,10 @@ public class MunerisController : MonoBehaviour
     
     public void Report(string name, Hashtable param)
     {
-        AppEventParams appEventParams = new AppEventParams();
-        appEventParams.name = name;
-        appEventParams.param = param;
-        this.appEventParams.Add(appEventParams);
+        AppEventParams appEvent = new AppEventParams();
+        appEvent.name = name;
+        appEvent.param = param;
+        appEventParams.Add(appEvent);
     }
 
     IEnumerator reportEvents()
@@ -367,7 +367,7 @@ public class MunerisController : MonoBehaviour
             StartCoroutine(reportEvents());
     }
     
-    void OnApplicationPause(bool b)
+    void OnApplicationPause(bool paused)
     {
         // Runs both when pausing and when resuming, so the queue is flushed either way.
         reportEventsWaitFrames = false;
@@ -378,7 +378,7 @@ public class MunerisController : MonoBehaviour
             StartCoroutine(reportEvents());
 
         // Clears isShowingAD only when the app goes to the background.
-        if (b)
+        if (paused)
         {
             Debug.Log ("Muneris: isShowingAD " + isShowingAD);
             isShowingAD = false;
@@ -412,13 +412,13 @@ public class MunerisController : MonoBehaviour
         Muneris.Muneris.AddCallback(_callback);
 
         Muneris.Takeover.Takeovers.ShowBuiltinUI = true;
-        sf = PlayerData.totalGames;
+        totalGamesAtInit = PlayerData.totalGames;
     }
 
 
     
     
-    int sf;
+    int totalGamesAtInit;
 
     IEnumerator ShowFeaturedDelayed ()
     {
