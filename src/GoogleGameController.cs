@@ -73,7 +73,7 @@ public class GoogleGameController : MonoBehaviour {
 		removeListener();
 	}
 	
-	void authenticationSucceeded (string s) {
+	void authenticationSucceeded (string msg) {
         _isLoggingIn = false;
 		LogController.Log("Authentication succeeded");
 		_isAuthenticated = true;
@@ -99,9 +99,9 @@ public class GoogleGameController : MonoBehaviour {
 		}
 	}
 	
-	void authenticationFailed (string s) {
+	void authenticationFailed (string msg) {
         _isLoggingIn = false;
-		LogController.Log("Authentication fail :" + s);
+		LogController.Log("Authentication fail :" + msg);
 		_isAuthenticated = false;
 		if (_pendingLeaderBoard) {
 			_pendingLeaderBoard = false;
