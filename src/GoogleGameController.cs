@@ -85,7 +85,7 @@ public class GoogleGameController : MonoBehaviour {
             // Walks mission indices 0 to 33 and unlocks the mapped achievement key for each
             // mission that PlayerData reports as done. This repeats for every completed mission on
             // each sign-in while lastTimeHaveSentAchievement is false.
-            for (int i = 0; i < 34; i++)
+            for (int i = 0; i < (int)MissionsController.MissionList.END_MISSIONS; i++)
             {
                 if (PlayerData.getMission((MissionsController.MissionList)i))
                 {

@@ -59,7 +59,7 @@ public class IOSGameController : MonoBehaviour {
 
         if (!PlayerData.lastTimeHaveSentAchievement)
         {
-            for (int i = 0; i < 34; i++)
+            for (int i = 0; i < (int)MissionsController.MissionList.END_MISSIONS; i++)
             {
                 if (PlayerData.getMission((MissionsController.MissionList)i))
                 {
