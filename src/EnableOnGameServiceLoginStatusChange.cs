@@ -42,17 +42,16 @@ public class EnableOnGameServiceLoginStatusChange : MonoBehaviour {
 
 	private void updateStatus()
 	{
-        bool status = true;
-        status = false;
+        bool signedIn = false;
 
         if (!isGPGS)
         {
             return;
         }
 
-        status = PlayGameServices.isSignedIn();
+        signedIn = PlayGameServices.isSignedIn();
 
-        if (status)
+        if (signedIn)
         {
             // A confirmed sign-in asks the restore controller to restore items, on each Start and
             // on each refocus while signed in.
@@ -61,7 +60,7 @@ public class EnableOnGameServiceLoginStatusChange : MonoBehaviour {
 
         // Example: with enableOnLogin false, the object shows while signed out and hides once
         // signed in.
-        this.gameObject.SetActive(enableOnLogin == status);
+        this.gameObject.SetActive(enableOnLogin == signedIn);
     }
 
 	void OnDestroy () {
