@@ -163,8 +163,7 @@ public class HardcodeAdController : MonoBehaviour {
 
 		Debug.Log("do ongameinit");
 
-		Hashtable cargo = new Hashtable();		
-		cargo = Muneris.Muneris.GetCargo();
+		Hashtable cargo = Muneris.Muneris.GetCargo();
 		
 		if (cargo == null || cargo.ToString() == string.Empty || cargo == new Hashtable() || !cargo.ContainsKey("hardcode_ads_full")) {
 			Debug.Log("no cargo");
@@ -337,9 +336,7 @@ public class HardcodeAdController : MonoBehaviour {
 	/// </summary>
 	void _ShowAd(string key = "") {
 
-		bool isValid = false;
-
-		isValid = IsAdAvailable (key);
+		bool isValid = IsAdAvailable (key);
 
 		if (!isValid) {
 			return;
@@ -489,8 +486,7 @@ public class HardcodeAdController : MonoBehaviour {
 
 	void SetAdObject() {
 
-		Texture origTexture = null;
-		origTexture = adUnitDict [currentAdId].adTexture;
+		Texture origTexture = adUnitDict [currentAdId].adTexture;
 
 		adTextureObj.renderer.material.mainTexture = origTexture;
 
