@@ -493,7 +493,7 @@ public class HardcodeAdController : MonoBehaviour {
 
 		// Fits the texture inside an 8x8 box while keeping its aspect. A 400x200 image gives ratio
 		// 2 and scale (8, 4), and a 200x400 image gives ratio 0.5 and scale (4, 8).
-		float ratio = (float)origTexture.width / (float)origTexture.height;
+		float ratio = (float)origTexture.width / origTexture.height;
 		Vector3 newScale = new Vector3 (8, 8);
 
 		if (ratio < 1) {
