@@ -316,45 +316,45 @@ public class CellCollider : MonoBehaviour
         if (this.jumpActive)
         {
             // start
-            Vector3 point = this.transform.position + cell.getCellProgressPosition(this.jumpStart, RoadCell.cellDirection.north, RoadCell.cellDirection.north); 
-            point.y += 0.8f;
+            Vector3 startPoint = this.transform.position + cell.getCellProgressPosition(this.jumpStart, RoadCell.cellDirection.north, RoadCell.cellDirection.north); 
+            startPoint.y += 0.8f;
             // Each progress mark is a 2-unit line across the cell, raised 0.8 above it, with its
             // own icon.
-            Gizmos.DrawRay(point + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point, "ico_js.png");
+            Gizmos.DrawRay(startPoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(startPoint, "ico_js.png");
 
             // splat
-            Vector3 point2 = this.transform.position + cell.getCellProgressPosition(this.jumpSplat, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
-            point2.y += 0.8f;
-            Gizmos.DrawRay(point2 + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point2, "ico_jh.png");
+            Vector3 splatPoint = this.transform.position + cell.getCellProgressPosition(this.jumpSplat, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
+            splatPoint.y += 0.8f;
+            Gizmos.DrawRay(splatPoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(splatPoint, "ico_jh.png");
 
             // stumble
-            Vector3 point3 = this.transform.position + cell.getCellProgressPosition(this.jumpStumble, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
-            point3.y += 0.8f;
-            Gizmos.DrawRay(point3 + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point3, "ico_jt.png");
+            Vector3 stumblePoint = this.transform.position + cell.getCellProgressPosition(this.jumpStumble, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
+            stumblePoint.y += 0.8f;
+            Gizmos.DrawRay(stumblePoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(stumblePoint, "ico_jt.png");
 
             // end
-            Vector3 point4 = this.transform.position + cell.getCellProgressPosition(this.jumpEnd, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
-            point4.y += 0.8f;
-            Gizmos.DrawRay(point4 + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point4, "ico_je.png");
+            Vector3 endPoint = this.transform.position + cell.getCellProgressPosition(this.jumpEnd, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
+            endPoint.y += 0.8f;
+            Gizmos.DrawRay(endPoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(endPoint, "ico_je.png");
         }
 
         if (this.duckActive)
         {
             // start
-            Vector3 point = this.transform.position + cell.getCellProgressPosition(this.duckStart, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
-            point.y += 0.8f;
-            Gizmos.DrawRay(point + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point, "ico_ds.png");
+            Vector3 startPoint = this.transform.position + cell.getCellProgressPosition(this.duckStart, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
+            startPoint.y += 0.8f;
+            Gizmos.DrawRay(startPoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(startPoint, "ico_ds.png");
 
             // end
-            Vector3 point2 = this.transform.position + cell.getCellProgressPosition(this.duckEnd, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
-            point2.y += 0.8f;
-            Gizmos.DrawRay(point2 + Vector3.left, Vector3.right * 2.0f);
-            Gizmos.DrawIcon(point2, "ico_de.png");
+            Vector3 endPoint = this.transform.position + cell.getCellProgressPosition(this.duckEnd, RoadCell.cellDirection.north, RoadCell.cellDirection.north);
+            endPoint.y += 0.8f;
+            Gizmos.DrawRay(endPoint + Vector3.left, Vector3.right * 2.0f);
+            Gizmos.DrawIcon(endPoint, "ico_de.png");
         }
 
         if (this.lean1Active)
